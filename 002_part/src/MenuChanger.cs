@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Switches screens by enabling only the named UI roots; ST gives other scripts access to the last
@@ -122,6 +123,7 @@ public class MenuChanger : MonoBehaviour
     public void CreditsMenu()
     {
         ShowThese("creditsMenu");
+        MenuDictionary["creditsMenu"].GetComponentInChildren<Text>().text = Jukebox.ST.GetMusicCreditsString();
     }
 
     public void OptionsMenu()

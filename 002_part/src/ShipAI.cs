@@ -56,11 +56,11 @@ public class ShipAI : Photon.MonoBehaviour
 
         // Ray casting in our forward vector to see if we are within any World objects.
         var forward = Physics2D.RaycastAll(transform.position, transform.TransformDirection(Vector3.up), LookAheadRaycast,
-                        LayerMask.NameToLayer("World"));
+                        LayerMask.GetMask("World"));
 
         // Raycast to see if the vector to our target protrudes within any World objects.
         var toTarget = Physics2D.RaycastAll(transform.position, targetPoint - transform.position, LookAheadRaycast,
-                        LayerMask.NameToLayer("World"));
+                        LayerMask.GetMask("World"));
 
         // Find the direction towards our target.
         var dir = targetPoint - transform.position;
