@@ -39,6 +39,7 @@ public static class Host
     {
         var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return "";
+        var name = string.Join(" ", words.Skip(1));
         var rest = string.Join(" ", words.Skip(2));
         switch (words[0])
         {
@@ -58,9 +59,9 @@ public static class Host
                 Engine.RunFrame();
                 return "";
             case "click":
-                var button = Find<Button>(words[1]);
-                if (button == null) return "no active button " + words[1] + "\n";
-                if (!button.interactable) return words[1] + " is not interactable\n";
+                var button = Find<Button>(name);
+                if (button == null) return "no active button " + name + "\n";
+                if (!button.interactable) return name + " is not interactable\n";
                 button.onClick.Invoke();
                 return "";
             case "type":
@@ -81,7 +82,7 @@ public static class Host
                     : words[1] == "leave" && PhotonServer.PeerLeave(words[2], words[3]);
                 return done ? "" : "peer " + words[1] + " failed\n";
             case "show":
-                return words.Length > 1 ? ShowObjects(words[1]) : ShowScreens();
+                return words.Length > 1 ? ShowObjects(name) : ShowScreens();
             case "quit":
                 Engine.QuitRequested = true;
                 return "";
@@ -145,6 +146,7 @@ public static class Host
             if (value is UnityEngine.Object obj) value = obj == null ? "none" : obj.name;
             parts.Add(memberName + "=" + (value ?? "none"));
         }
+        if (component is Behaviour behaviour && !behaviour.enabled) parts.Insert(0, "(disabled)");
         return type.Name + (parts.Count > 0 ? " " + string.Join(" ", parts) : "");
     }
 }
