@@ -49,8 +49,14 @@ public class FrameworkTests {
     [Fact]
     public void ControlsFollowTheBindings() {
         Controls.Load();
-        // TODO press keys through the stand-in
-        Assert.False(Controls.CheckKey("Fly"));
+        Engine.Keys.Clear();
+        Engine.RunFrame();
+        Engine.Keys.Add(KeyCode.E);
+        Assert.True(Controls.CheckKey("Use") && Controls.CheckKeyDown("Use") && !Controls.CheckKeyUp("Use"));
+        Assert.False(Controls.CheckKey("Left") || Controls.CheckKey("Fly"));
+        Engine.RunFrame();
+        Engine.Keys.Remove(KeyCode.E);
+        Assert.True(Controls.CheckKeyUp("Use") && !Controls.CheckKeyDown("Use") && !Controls.CheckKey("Use"));
     }
 
     [Fact]
