@@ -36,6 +36,7 @@ namespace UnityEngine
             Keys.Clear();
             previousKeys.Clear();
             QuitRequested = false;
+            pendingScene = -1;
             LoadScene(scene);
         }
 
