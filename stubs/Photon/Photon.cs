@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public class PunRPC : Attribute { }
@@ -99,24 +98,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
     {
         var found = false;
         foreach (var behaviour in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
-        {
-            for (var type = behaviour.GetType(); type != null; type = type.BaseType)
-            {
-                var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == methodName && m.IsDefined(typeof(PunRPC)) && m.GetParameters().Length == parameters.Length);
-                if (method == null) continue;
-                found = true;
-                try
-                {
-                    method.Invoke(behaviour, parameters);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException);
-                }
-                break;
-            }
-        }
+            found |= Engine.Call(behaviour, typeof(PunRPC), methodName, parameters);
         if (!found) Debug.LogError($"PhotonView with ID {viewID} has no method \"{methodName}\" marked with the [PunRPC] attribute.");
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
         internal static HashSet<KeyCode> previousKeys = new HashSet<KeyCode>();
         private static int pendingScene = -1;
         private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
-        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int, Type), MethodInfo> methods = new Dictionary<(Type, string, int, Type), MethodInfo>();
 
         /// <summary>Empties the scene and the frame state, then loads the scene.</summary>
         public static void Start(int scene)
@@ -151,16 +151,19 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
-        /// <summary>Calls the named method, of any visibility, on the behaviour; an exception is logged.</summary>
-        internal static bool Call(MonoBehaviour behaviour, string name, params object[] args)
+        internal static bool Call(MonoBehaviour behaviour, string name, params object[] args) => Call(behaviour, null, name, args);
+
+        /// <summary>Calls the named method, of any visibility and marked with the marker attribute when one is
+        /// given, on the behaviour; an exception is logged. False when it has no such method.</summary>
+        internal static bool Call(MonoBehaviour behaviour, Type marker, string name, object[] args)
         {
-            var type = behaviour.GetType();
-            if (!methods.TryGetValue((type, name), out var method))
+            var key = (behaviour.GetType(), name, args.Length, marker);
+            if (!methods.TryGetValue(key, out var method))
             {
-                for (var t = type; method == null && t != null; t = t.BaseType)
+                for (var t = key.Item1; method == null && t != null; t = t.BaseType)
                     method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
-                methods[(type, name)] = method;
+                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length && (marker == null || m.IsDefined(marker)));
+                methods[key] = method;
             }
             if (method == null) return false;
             try
