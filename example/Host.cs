@@ -103,8 +103,8 @@ public static class Host
         var text = "Screens: " + string.Join(", ", Scenes.Screens.Where(s => GameObject.Find(s) != null)) + "\n";
         foreach (var obj in Active())
         {
-            foreach (var label in obj.GetComponents<Text>()) text += obj.name + ": " + label.text.TrimEnd('\n').Replace("\n", "\n  ") + "\n";
-            foreach (var field in obj.GetComponents<InputField>()) text += obj.name + ": " + field.text.TrimEnd('\n').Replace("\n", "\n  ") + "\n";
+            var texts = obj.GetComponents<Text>().Select(t => t.text).Concat(obj.GetComponents<InputField>().Select(f => f.text));
+            foreach (var value in texts) text += obj.name + ": " + value.TrimEnd('\n').Replace("\n", "\n  ") + "\n";
         }
         var buttons = Active().Where(o => o.GetComponent<Button>() != null)
             .Select(o => o.name + (o.GetComponent<Button>().interactable ? "" : " (not interactable)"));
