@@ -218,10 +218,12 @@ public static class Scenes
             brain.OnSprite = LoadSprite("CannonOn");
             brain.OffSprite = cannon.GetComponent<SpriteRenderer>().sprite;
         }
-        new GameObject("FireCorner1").transform.SetParent(ship.transform, false);
-        new GameObject("FireCorner2").transform.SetParent(ship.transform, false);
-        ship.transform.FindChild("FireCorner1").localPosition = new Vector3(-2f, -4f);
-        ship.transform.FindChild("FireCorner2").localPosition = new Vector3(2f, 4f);
+        foreach (var (corner, position) in new[] { ("FireCorner1", new Vector3(-2f, -4f)), ("FireCorner2", new Vector3(2f, 4f)) })
+        {
+            var fireCorner = new GameObject(corner).transform;
+            fireCorner.SetParent(ship.transform, false);
+            fireCorner.localPosition = position;
+        }
         return ship;
     }
 
