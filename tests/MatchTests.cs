@@ -199,7 +199,8 @@ public class MatchTests
     {
         Play.Start();
         Play.Match();
-        for (var i = 0; i < 30; i++) FireController.ST.SpawnMethod();
+        // A spawn on a crowded deck can find no free spot, so spawning goes on until thirty fires stand.
+        while (FireController.ST.FireObjectsList.Count < 30) FireController.ST.SpawnMethod();
         Play.Do("frames 2");
         Assert.True(Play.Ship == null);
         Assert.Equal(1, Count("DeathSystem(Clone)"));
