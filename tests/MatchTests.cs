@@ -231,6 +231,15 @@ public class MatchTests
         Assert.StartsWith("Screens: ServerBrowser, Disconnected\n", Play.Do("peer leave Cove P3", "frames 2", "show"));
         Assert.False(PhotonNetwork.inRoom);
         Assert.Null(GameObject.Find("Ship(Clone)"));
+
+        // The own connection lost mid-match ends it here too, and a new room is not cut short by it.
+        Play.Start();
+        Play.Match();
+        PhotonNetwork.LeaveRoom();
+        Assert.StartsWith("Screens: ServerBrowser, Disconnected\n", Play.Do("frames 2", "show"));
+        Assert.DoesNotContain(Play.Log, line => line.StartsWith("Exception"));
+        Play.Do("click DisconnectedOk", "click OpenCreateRoom", "type RoomName Bay", "click Create");
+        Assert.StartsWith("Screens: Lobby\n", Play.Do("frames 2", "show"));
     }
 
     [Fact]

@@ -36,6 +36,8 @@ public class MenuTests
         var volume = music.volume;
         Play.Do("click CreditsBack", "click Options", "set Volume 0.5");
         Assert.Equal(volume * 0.5f, music.volume, 4);
+        Play.Do("set Volume 0", "set Volume 1");
+        Assert.Equal(volume, music.volume, 4);
 
         Assert.StartsWith("Screens: ServerBrowser, HashExplanation\n", Play.Do("click OptionsBack", "click Play", "click Hash", "show"));
         Assert.StartsWith("Screens: MainMenu\n", Play.Do("click HashOk", "click Back", "show"));

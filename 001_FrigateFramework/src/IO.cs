@@ -24,10 +24,9 @@ namespace FrigateFramework {
 	
 	public static class IO {
 		/// <summary>
-		/// Strips the last path segment (letters and underscores only) from the data folder, so the
-		/// result is its parent folder.
+		/// Strips the last path segment from the data folder, so the result is its parent folder.
 		/// </summary>
-		public static string GameDirectory = Regex.Replace(Application.dataPath, @"/[A-Za-z_]+$", "");
+		public static string GameDirectory = Regex.Replace(Application.dataPath, @"/[^/]+$", "");
 		public static string UserDataPath = GameDirectory + "/UserData/";
 		public static string GameDataPath = GameDirectory + "/GameData/";
 

@@ -76,13 +76,13 @@ public class CannonBrain : Photon.MonoBehaviour
     {
         if (stream.isWriting)
         {
-            stream.SendNext(shootTime);
+            stream.SendNext(shootTime - Time.time);
         }
         else
         {
-            // The owner streams its cooldown end, so other clients' icons show the same ready
-            // state.
-            shootTime = (float) stream.ReceiveNext();
+            // The owner streams the cooldown left, read against the local clock, so other clients'
+            // icons show the same ready state.
+            shootTime = Time.time + (float) stream.ReceiveNext();
         }
     }
 

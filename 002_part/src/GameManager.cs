@@ -29,9 +29,9 @@ public class GameManager : Photon.MonoBehaviour
     
     private void Update()
     {
-        // A started match needs all three players; once the room drops below three, the match is
-        // ended and a disconnect message is shown.
-        if (!GameStarted || PhotonNetwork.room.playerCount >= 3)
+        // A started match needs all three players; once the room drops below three, or this client
+        // is no longer in it, the match is ended and a disconnect message is shown.
+        if (!GameStarted || PhotonNetwork.inRoom && PhotonNetwork.room.playerCount >= 3)
         {
             return;
         }
@@ -135,9 +135,8 @@ public class GameManager : Photon.MonoBehaviour
             return;
         }
 
-        // GameStarted is already true here, so this assignment changes nothing and a second call
-        // is not blocked by it.
-        GameStarted = true;
+        // Cleared here, so a second call while the loss plays out is blocked above.
+        GameStarted = false;
         StartCoroutine(LoseGameCoroutine());
     }
 
@@ -166,6 +165,8 @@ public class GameManager : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.isMasterClient)
         {
+            // Another client, or this one out of the room, only ends the match here.
+            OnGameEnded();
             return;
         }
         

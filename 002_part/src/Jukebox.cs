@@ -11,6 +11,7 @@ public class Jukebox : MonoBehaviour
     public static Jukebox ST;
     
     private float adjustedVolume = 1f;
+    private float trackVolume;
     
     private int currentTrack;
     private float playNewTrackTime;
@@ -58,18 +59,16 @@ public class Jukebox : MonoBehaviour
             return;
         }
         
-        // Divides out the old user volume and applies the new one, keeping the per-track volume.
-        // With track volume 0.8 and user 0.5, the source reads 0.4; changing the user volume to 1
-        // gives 0.4 / 0.5 * 1 = 0.8.
-        audioSource.volume = audioSource.volume / adjustedVolume;
+        // Applies the new user volume to the playing track's own volume. With track volume 0.8 and
+        // user 0.5, the source reads 0.4; changing the user volume to 1 gives 0.8 * 1 = 0.8.
         adjustedVolume = val;
-        audioSource.volume = audioSource.volume * adjustedVolume;
+        audioSource.volume = trackVolume * adjustedVolume;
     }
 
     public string GetMusicCreditsString()
     {
         // Aggregate throws if Tracks is empty.
-        return Tracks.Select(track => track.Author + " - " + track.Name + "\n").Aggregate((full, next) => full + next + "\n");
+        return Tracks.Select(track => track.Author + " - " + track.Name + "\n").Aggregate((full, next) => full + next);
     }
     
     private void Update()
@@ -93,6 +92,7 @@ public class Jukebox : MonoBehaviour
         var track = Tracks[currentTrack];
         
         audioSource.Stop();
+        trackVolume = track.Volume;
         audioSource.volume = track.Volume * adjustedVolume;
         audioSource.clip = track.Sound;
         audioSource.Play();        

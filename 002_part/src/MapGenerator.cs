@@ -69,9 +69,7 @@ public class MapGenerator : Photon.MonoBehaviour
         
         Transform worldTransform = (new GameObject("World")).transform;
         
-        // The World layer is applied to the map root here, and worldTransform's layer is never
-        // set.
-        mapTransform.gameObject.layer = LayerMask.NameToLayer("World");
+        worldTransform.gameObject.layer = LayerMask.NameToLayer("World");
 
         int planetNumber = this.planetNumber.RandomInt();
 

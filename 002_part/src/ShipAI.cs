@@ -125,6 +125,7 @@ public class ShipAI : Photon.MonoBehaviour
         if (HP <= 0.0001f)
         {
             Die();
+            return;
         }
 
         // Way too far.
