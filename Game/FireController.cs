@@ -42,10 +42,10 @@ public class FireController : Photon.MonoBehaviour {
             // Zero direction and tiny distance make this an overlap test at the point.
             var hit = Physics2D.CircleCastAll(newVector, HitRadius, new Vector2(0.0f, 0.0f), 0.1f, LayerMask);
             if (hit.Length < 1) {
-                var bob = PhotonNetwork.Instantiate("Prefabs/Game/Ship/FireObject", newVector, Quaternion.identity, 0);
+                var fireObject = PhotonNetwork.Instantiate("Prefabs/Game/Ship/FireObject", newVector, Quaternion.identity, 0);
                 // Names are numbered in spawn order and never reused.
-                bob.name = "FireObject" + FireAmount;
-                FireObjectsList.Add(bob);
+                fireObject.name = "FireObject" + FireAmount;
+                FireObjectsList.Add(fireObject);
                 FireAmount++;
                 break;
             }

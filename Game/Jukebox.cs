@@ -11,7 +11,7 @@ public class Jukebox : MonoBehaviour
     public static Jukebox ST;
     
     private float adjustedVolume = 1f;
-    private float trackVolume;
+    private float currentTrackVolume;
     
     private int currentTrack;
     private float playNewTrackTime;
@@ -62,7 +62,7 @@ public class Jukebox : MonoBehaviour
         // Applies the new user volume to the playing track's own volume. With track volume 0.8 and
         // user 0.5, the source reads 0.4; changing the user volume to 1 gives 0.8 * 1 = 0.8.
         adjustedVolume = val;
-        audioSource.volume = trackVolume * adjustedVolume;
+        audioSource.volume = currentTrackVolume * adjustedVolume;
     }
 
     public string GetMusicCreditsString()
@@ -92,7 +92,7 @@ public class Jukebox : MonoBehaviour
         var track = Tracks[currentTrack];
         
         audioSource.Stop();
-        trackVolume = track.Volume;
+        currentTrackVolume = track.Volume;
         audioSource.volume = track.Volume * adjustedVolume;
         audioSource.clip = track.Sound;
         audioSource.Play();        

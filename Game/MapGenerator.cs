@@ -12,7 +12,7 @@ public class MapGenerator : Photon.MonoBehaviour
     public static MapGenerator ST;
 
     private float MinimumDistance = 10f;
-    private float MinimumDistanceToOrego = 35f;
+    private float MinimumDistanceToOrigin = 35f;
     private Range universeSize = new Range(-500f, 500f);
     private Range displacement = new Range(15f, 30f);
     private Range planetNumber = new Range(100f, 140f);
@@ -199,7 +199,7 @@ public class MapGenerator : Photon.MonoBehaviour
 
             // Elements within 35 units of the origin are removed, keeping the start area clear; i
             // is decremented so the next element is not skipped.
-            if ((elem.World.transform.position - Vector3.zero).sqrMagnitude < (MinimumDistanceToOrego * MinimumDistanceToOrego)) // Distance Universe -> Orego
+            if ((elem.World.transform.position - Vector3.zero).sqrMagnitude < (MinimumDistanceToOrigin * MinimumDistanceToOrigin)) // Distance Universe -> Origin
             {
                 if (elem.Map != null)
                 {

@@ -41,9 +41,9 @@ public class MenuChanger : MonoBehaviour
     // Hide all UI elements.
     private void HideAll()
     {
-        foreach (var key in MenuDictionary)
+        foreach (var menu in MenuDictionary)
         {
-            key.Value.SetActive(false);
+            menu.Value.SetActive(false);
         }
     }
 

@@ -23,7 +23,7 @@ public class PlayerInteraction : Photon.MonoBehaviour {
     /// </summary>
     void Start() {
         tagInteractions.Add("Fire", FireControls);
-        tagInteractions.Add("Sail", SejlControls);
+        tagInteractions.Add("Sail", SailControls);
         tagInteractions.Add("Rudder", RudderControls);
         tagInteractions.Add("Navigator", NavigatorControls);
         tagInteractions.Add("Cannon", CannonControls);
@@ -35,8 +35,8 @@ public class PlayerInteraction : Photon.MonoBehaviour {
 
     void CheckInteraction() {
         if (photonView.isMine) {
-            var Scene = 1 << LayerMask.NameToLayer("Deck");
-            var hits = Physics2D.OverlapCircleAll(transform.position, InteractionDistance, Scene);
+            var deckMask = 1 << LayerMask.NameToLayer("Deck");
+            var hits = Physics2D.OverlapCircleAll(transform.position, InteractionDistance, deckMask);
 
 
             // Nearest first, so CurrentCannon is the closest cannon.
@@ -75,7 +75,7 @@ public class PlayerInteraction : Photon.MonoBehaviour {
         interactableObject.gameObject.GetComponent<FireBehavior>().PutOutFireMethod();
     }
 
-    void SejlControls(GameObject interactableObject) {
+    void SailControls(GameObject interactableObject) {
         // Expects names like "Sail" plus a number; the digits after the prefix select the sail.
         var id = interactableObject.name.Remove(0, "Sail".Length);
         ShipBrain.PlayerShip.ToggleSail(Converter.StringToInt(id));

@@ -48,10 +48,10 @@ public class ShipAI : Photon.MonoBehaviour
         if (ShipBrain.PlayerShip != null)
         {
             // Get the last position as our target point, taking our current vector away from the target as a direction towards the expected position.
-            var targetShip = ShipBrain.PlayerShip.transform.position;
+            var playerPosition = ShipBrain.PlayerShip.transform.position;
             // Target sits TargetDistanceFromPlayer units from the player on our side; a ship at
             // (100,0) and player at origin targets (50,0).
-            targetPoint = targetShip + (transform.position - targetShip).normalized * TargetDistanceFromPlayer;
+            targetPoint = playerPosition + (transform.position - playerPosition).normalized * TargetDistanceFromPlayer;
         }
 
         // Ray casting in our forward vector to see if we are within any World objects.
@@ -120,7 +120,7 @@ public class ShipAI : Photon.MonoBehaviour
         }
 
         //
-        // Sinkins.
+        // Sinking.
         //
         if (HP <= 0.0001f)
         {

@@ -21,7 +21,7 @@ public class ShipBrain : Photon.MonoBehaviour
 
     public bool IsPlayerShip { get { return InstantiationData(0, false); } }
 
-    public int SailCount { get { return SailArray.Count(sl => sl); } } // Count how many sails are open.
+    public int SailCount { get { return SailArray.Count(sail => sail); } } // Count how many sails are open.
     public CannonBrain[] Cannons { get; private set; }
     public Transform FireCorner1 { get; private set; }
     public Transform FireCorner2 { get; private set; }
