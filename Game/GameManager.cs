@@ -31,7 +31,7 @@ public class GameManager : Photon.MonoBehaviour
     {
         // A started match needs all three players; once the room drops below three, or this client
         // is no longer in it, the match is ended and a disconnect message is shown.
-        if (!GameStarted || PhotonNetwork.inRoom && PhotonNetwork.room.playerCount >= 3)
+        if (!GameStarted || PhotonNetwork.inRoom && PhotonNetwork.room.playerCount >= NetworkManager.PlayerCount)
         {
             return;
         }

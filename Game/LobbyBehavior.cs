@@ -81,12 +81,12 @@ public class LobbyBehavior : Photon.MonoBehaviour
             LaunchButton.gameObject.SetActive(false);
         }
 
-        // Three players matches the player count GameManager requires for a match.
-        if (PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount == 3) 
+        // The room's full player count is what GameManager requires for a match.
+        if (PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount == NetworkManager.PlayerCount) 
         {
             LaunchButton.interactable = true;
         }
-        else if (PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount != 3) 
+        else if (PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount != NetworkManager.PlayerCount) 
         {
             LaunchButton.interactable = false;
         }

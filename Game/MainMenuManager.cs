@@ -78,9 +78,8 @@ public class MainMenuManager : MonoBehaviour
                 }
                 else
                 {
-                    // Every Text child not named "Name" gets the count; the "/3" matches
-                    // NetworkManager.PlayerCount and must change with it.
-                    comp.text = NetworkManager.RoomInfos[i].playerCount + "/3";
+                    // Every Text child not named "Name" gets the count out of NetworkManager.PlayerCount.
+                    comp.text = NetworkManager.RoomInfos[i].playerCount + "/" + NetworkManager.PlayerCount;
                 }
             }
 

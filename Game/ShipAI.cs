@@ -88,9 +88,9 @@ public class ShipAI : Photon.MonoBehaviour
                 sign = 1;
             }
 
-            // Within FastChaseXMargin degrees of the target all three sails open; otherwise all
+            // Within FastChaseXMargin degrees of the target all sails open; otherwise all
             // close to turn tighter.
-            SetSails(angle < FastChaseXMargin ? 3 : 0);
+            SetSails(angle < FastChaseXMargin ? shipBrain.SailArray.Length : 0);
 
             shipBrain.Rotate(sign);
         }
