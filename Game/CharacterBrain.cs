@@ -177,8 +177,7 @@ public class CharacterBrain : Photon.MonoBehaviour {
         else {
             targetPosition = (Vector3)stream.ReceiveNext();
             targetRotation = (Quaternion)stream.ReceiveNext();
-            // Read through int because the state is sent as an enum value.
-            State = (BrainState)(int)stream.ReceiveNext();
+            State = (BrainState)stream.ReceiveNext();
         }
     }
     private void UpdateRotation() {

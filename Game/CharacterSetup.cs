@@ -24,10 +24,7 @@ public class CharacterSetup : Photon.MonoBehaviour {
             }
         }
 
-        // Computed but not used below.
-        int actorNumber = Mathf.Clamp(photonView.ownerId, 1, 3);
-        GameDataPointer character = characters[charId];
-        Sprite characterSprite = character.Get<Sprite>("sprite");
+        Sprite characterSprite = characters[charId].Get<Sprite>("sprite");
         spriteRenderer = GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = characterSprite;
     }

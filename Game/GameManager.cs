@@ -108,8 +108,7 @@ public class GameManager : Photon.MonoBehaviour
         }
 
         object[] data = { false };
-        GameObject ship = PhotonNetwork.Instantiate("Prefabs/Game/AI/AIShip", pos, Quaternion.Euler(0, 0, Random.Range(0f, 360f)), 0, data);
-        EnemyShips.Add(ship);
+        EnemyShips.Add(PhotonNetwork.Instantiate("Prefabs/Game/AI/AIShip", pos, Quaternion.Euler(0, 0, Random.Range(0f, 360f)), 0, data));
     }
 
     public void WinGame()

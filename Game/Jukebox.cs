@@ -37,9 +37,7 @@ public class Jukebox : MonoBehaviour
             var trackSound = pointer.Get<AudioClip>("Sound");
             var trackVolume = pointer.Get<float>("Volume");
             
-            var track = new MusicTrack(trackName, trackAuthor, trackLink, trackSound, trackVolume);
-            
-            Tracks.Add(track);
+            Tracks.Add(new MusicTrack(trackName, trackAuthor, trackLink, trackSound, trackVolume));
         }
         
         // Ordering by a random key shuffles the list once per session.

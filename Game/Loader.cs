@@ -23,8 +23,7 @@ public class Loader : MonoBehaviour
         if (!FrigateFramework.GameData.LoadingDone)
         {
             loader.MoveNext();
-            LoadingStatus status = loader.Current;
-            bar.Display(status);
+            bar.Display(loader.Current);
         }
         else
         {

@@ -49,8 +49,7 @@ public class LobbyChat : Photon.MonoBehaviour {
     [PunRPC]
     private void SyncMessage(string name, string msg) 
     {
-        var chat = name + ": " + msg;
-        chatMessages.Add(chat);
+        chatMessages.Add(name + ": " + msg);
 
         // Keeps the newest NumberOfMaxMessages lines by dropping the oldest one.
         if (chatMessages.Count > NumberOfMaxMessages) 

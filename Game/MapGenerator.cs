@@ -151,12 +151,10 @@ public class MapGenerator : Photon.MonoBehaviour
     {
         var pos = RandomPosition();
 
-        var worldObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Game/World/goal"), pos, Quaternion.Euler(0, 0, Random.Range(0f, 360)));
-        var mapObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Game/World/goalmap"), pos, Quaternion.identity);
+        var worldObj = Instantiate(Resources.Load<GameObject>("Prefabs/Game/World/goal"), pos, Quaternion.Euler(0, 0, Random.Range(0f, 360)));
+        var mapObj = Instantiate(Resources.Load<GameObject>("Prefabs/Game/World/goalmap"), pos, Quaternion.identity);
 
-        var mapElement = new MapElement(worldObj, mapObj);
-        
-        mapElements.Add(mapElement);
+        mapElements.Add(new MapElement(worldObj, mapObj));
     }
 
     private void DistanceElements()

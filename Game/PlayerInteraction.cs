@@ -87,8 +87,7 @@ public class PlayerInteraction : Photon.MonoBehaviour {
     [PunRPC]
     public void CreakingSound() {
         string[] sounds = {"Creaking1", "Creaking2", "Creaking3"};
-        string rnd = sounds[UnityEngine.Random.Range(0, sounds.Length)];
-            SoundEffectPlayer.PlaySoundHere(rnd, transform);
+        SoundEffectPlayer.PlaySoundHere(sounds[UnityEngine.Random.Range(0, sounds.Length)], transform);
     }
 
     /// <summary>

@@ -63,8 +63,7 @@ public class ShipAI : Photon.MonoBehaviour
                         LayerMask.GetMask("World"));
 
         // Find the direction towards our target.
-        var dir = targetPoint - transform.position;
-        var localDir = transform.InverseTransformDirection(dir);
+        var localDir = transform.InverseTransformDirection(targetPoint - transform.position);
 
         //
         // Steering.

@@ -195,8 +195,6 @@ public class ShipBrain : Photon.MonoBehaviour
                                 Random.Range(localCorner1.x, localCorner2.x),
                                 Random.Range(localCorner1.y, localCorner2.y),
                                 localCorner1.z);
-        var worldRnd = transform.TransformPoint(localRandom);
-
-        return worldRnd;
+        return transform.TransformPoint(localRandom);
     }
 }
