@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 8 to 17 and 19: the match, through the host's scenes and prefabs.
+/// The match (crew, sails, rudder, navigator, cannons, fires, enemy ships, losing, winning, a player leaving)
+/// and sound effects, through the host's scenes and prefabs.
 /// </summary>
 public class MatchTests
 {

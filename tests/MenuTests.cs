@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 to 7 and 18: loading, menus, rooms, lobby, chat, launching and music, through the host.
+/// Loading, menus, rooms, lobby, chat, launching and music, through the host.
 /// </summary>
 public class MenuTests
 {

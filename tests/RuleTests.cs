@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules under jobs 8-14: network sync of each synced component, fire spread, the enemy's steering.
+/// The rules under the match: network sync of each synced component, fire spread, the enemy's steering.
 /// </summary>
 public class RuleTests
 {
